@@ -9,7 +9,8 @@ namespace EVTALOR.Core
 {
     public static class ApiService
     {
-        private const string BASE_URL = "https://203.0.113.10:18000/pluginspbim/api/auth";
+        // EVTALOR_API_URL aponta para outro servidor (ex.: o stand-in local)
+        private static string BASE_URL => Environment.GetEnvironmentVariable("EVTALOR_API_URL") ?? "https://203.0.113.10:18000/pluginspbim/api/auth";
 
         public static async Task<ServiceResponse<LoginResponse>> LoginAsync(string email, string senha)
         {
