@@ -55,6 +55,7 @@ public class LibraryTests
         Assert.Equal("2024", items[1].RevitVersion);
         Assert.True(items[1].IsFavorite);
         Assert.Equal(Png, LibraryIndexManager.ReadPreview(family));
+        Assert.Null(LibraryIndexManager.ReadPreview(Path.Combine(_library, "notas.txt")));
     }
 
     [Fact]

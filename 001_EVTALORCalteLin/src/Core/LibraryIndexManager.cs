@@ -16,6 +16,7 @@ using Newtonsoft.Json;
 public static class LibraryIndexManager
 {
     private const string IndexFileName = "_index.json";
+    private static readonly byte[] PngSignature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
 
     // Revit grava a versão em UTF-16LE; cada byte lido em Latin1 vira um caractere
     private static readonly Regex VersionPattern = new(
@@ -128,10 +129,9 @@ public static class LibraryIndexManager
     public static byte[]? ReadPreview(string file)
     {
         byte[] data = File.ReadAllBytes(file);
-        string text = Encoding.Latin1.GetString(data);
-        int start = text.IndexOf("\x89PNG\r\n\x1a\n", StringComparison.Ordinal);
-        int end = start < 0 ? -1 : text.IndexOf("IEND", start, StringComparison.Ordinal);
-        return end < 0 ? null : data[start..Math.Min(end + 8, data.Length)];
+        int start = data.AsSpan().IndexOf(PngSignature);
+        int end = start < 0 ? -1 : data.AsSpan(start).IndexOf("IEND"u8);
+        return end < 0 ? null : data[start..Math.Min(start + end + 8, data.Length)];
     }
 
     private static bool IsListed(string path) => !Path.GetFileName(path).StartsWith("_");
