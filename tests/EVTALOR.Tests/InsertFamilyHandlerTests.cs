@@ -2,7 +2,6 @@ namespace EVTALOR.Tests;
 
 using System.IO;
 using System.Linq;
-using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using EVTALOR.CalteLin.Core;
