@@ -23,6 +23,7 @@ public partial class MainBrowserShell : UserControl, IDockablePaneProvider
     {
         InitializeComponent();
         _authService = authService;
+        RevitVersion = revitVersion;
         
         BrowserPage = new FamilyBrowserPage(revitVersion, _authService);
         
