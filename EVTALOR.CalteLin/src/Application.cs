@@ -32,7 +32,7 @@ namespace EVTALOR.CalteLin
             // property and the browser panel.
             AuthService = new SupabaseLoginService();
 
-            _browserShell = new EVTALOR.CalteLin.UI.MainBrowserShell(revitVersionNo, AuthService);
+            _browserShell = new MainBrowserShell(revitVersionNo, AuthService);
 
             // Registration must happen during startup, so it runs here on every load, including
             // under the package loader.
@@ -51,7 +51,7 @@ namespace EVTALOR.CalteLin
             {
                 Autodesk.Revit.UI.RibbonPanel pnl = Application.CreatePanel("Biblioteca", "EVTALOR");
 
-                var btnCalteLin = pnl.AddPushButton<EVTALOR.CalteLin.Commands.ShowBrowserCommand>("CalteLin")
+                pnl.AddPushButton<ShowBrowserCommand>("CalteLin")
                     .SetImage("/EVTALOR.CalteLin;component/Resources/caltelin_32.png")
                     .SetLargeImage("/EVTALOR.CalteLin;component/Resources/Icons/caltelin_32.png");
             }
