@@ -25,8 +25,6 @@ public class InsertFamilyHandler : IExternalEventHandler
         UIDocument? uidoc = app.ActiveUIDocument;
         if (uidoc == null) return;
 
-        Document doc = uidoc.Document;
-
         // Garantir que a pasta de texturas global da biblioteca exista
         try 
         {
@@ -151,8 +149,8 @@ public class InsertFamilyHandler : IExternalEventHandler
                 // and listed only once even when many instances use it.
                 if (typeId != ElementId.InvalidElementId && typeIds.Add(typeId))
                 {
-                    Autodesk.Revit.DB.Element tEl = openedDoc.GetElement(typeId);
-                    if (tEl is ElementType elementType)
+                    Autodesk.Revit.DB.Element typeElement = openedDoc.GetElement(typeId);
+                    if (typeElement is ElementType elementType)
                     {
                         // The first type found sets the name and category used later to find its
                         // copy in the active model.
@@ -239,7 +237,7 @@ public class InsertFamilyHandler : IExternalEventHandler
             if (intValueProp != null)
             {
                 int intVal = (int)(intValueProp.GetValue(idObj) ?? 0);
-                return (BuiltInCategory)(long)intVal;
+                return (BuiltInCategory)intVal;
             }
         }
         catch { }
