@@ -10,8 +10,9 @@ namespace EVTALOR.CalteLin.UI
         {
             // The background is cleared after InitializeComponent, so the window's transparency
             // shows through the grid.
-            InitializeComponent();            // Desativa o plano de fundo do #MainGrid para expor a transparência do .xaml
-                        MainGrid.Background = null;
+            InitializeComponent();
+            // Desativa o plano de fundo do #MainGrid para expor a transparência do .xaml
+            MainGrid.Background = null;
         }
 
         private void BtnClose_Click(object sender, RoutedEventArgs e)
